@@ -523,8 +523,8 @@ namespace PhotoUtils
                 if (mode == SheetGeneratorMode.Preview)
                     photoWheelArea.Inflate(-sx, -sy);
 
-                // Page of the selected file. -1 truncates to page 0.
-                int p = (int)((float)settings.SelectedFileIndex / settings.SheetPageImageCount);
+                // Page of the selected file. With no selection (-1), page 0.
+                int p = Math.Max(0, settings.SelectedFileIndex) / settings.SheetPageImageCount;
                 Rectangle[] layout = SheetImageLayouts(photoWheelArea, settings.SheetPageLayoutName, settings.LayoutOrientation == Orientation.Vertical);
 
                 Bitmap wheel = new Bitmap(width, height);
@@ -557,10 +557,10 @@ namespace PhotoUtils
                             {
                                 bmp = new Bitmap(settings.Files[i + k]);
                                 // Rotates when the picture and the slot differ in orientation. A
-                                // square on either side has sign 0, so it also triggers a rotation
-                                // against a non-square one.
+                                // square on either side has sign 0, so it is never turned and never
+                                // turns another.
                                 if (settings.RotatePics &&
-                                    Math.Sign(bmp.Width - bmp.Height) != Math.Sign(layout[k].Width - layout[k].Height))
+                                    Math.Sign(bmp.Width - bmp.Height) * Math.Sign(layout[k].Width - layout[k].Height) < 0)
                                 {
                                     bmp.RotateFlip(RotateFlipType.Rotate270FlipNone);
                                 }
