@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Reflection;
+using System.Text;
 using System.Windows.Forms;
 using PhotoUtils;
 using Xunit;
@@ -137,6 +138,43 @@ namespace PhotoSheet.Tests
                 Assert.True(sheet.GetPixel(225, 150).R > 128);
                 Assert.True(sheet.GetPixel(900 + 225, 150).R < 128);
             }
+        }
+
+        [Fact]
+        public void AShortcutGivenAsAPicturePutsItsTargetOnTheSheet()
+        {
+            string target = MakePicture("target.png", 60, 40);
+            string link = Path.Combine(_folder, "shortcut.lnk");
+            byte[] path = Encoding.UTF8.GetBytes(target + "\0");
+            using (BinaryWriter w = new BinaryWriter(File.Create(link)))
+            {
+                // Shell Link header: its size, a class id, LinkFlags HasLinkTargetIDList | HasLinkInfo.
+                w.Write(0x4C);
+                w.Write(new byte[16]);
+                w.Write(0x3);
+                w.Write(new byte[0x4C - 0x18]);
+                // An ID list holding only its terminator.
+                w.Write((short)2);
+                w.Write((short)0);
+                // LinkInfo: size, header size, flags, VolumeIDOffset, LocalBasePathOffset, two more offsets.
+                w.Write(28 + path.Length);
+                w.Write(28);
+                w.Write(1);
+                w.Write(0);
+                w.Write(28);
+                w.Write(0);
+                w.Write(0);
+                w.Write(path);
+            }
+
+            using (PhotoSheetGeneratorForm form = new PhotoSheetGeneratorForm())
+            {
+                form.Show();
+                form.AddToSourceImagesList(link);
+                Find<Button>(form, "buttonGenerate").PerformClick();
+            }
+
+            Assert.True(File.Exists(Path.Combine(_folder, "PhotoSheet 6x4 (target,target,target,target).jpg")));
         }
     }
 }
