@@ -123,7 +123,7 @@ namespace PhotoUtils
             {
                 if (name == "<Edit Custom Layouts...>")
                 {
-                    Process.Start("notepad.exe", SheetGenerator.CustomLayoutFileLocation());
+                    Process.Start("notepad.exe", "\"" + SheetGenerator.CustomLayoutFileLocation() + "\"");
                     comboBoxLayout.SelectedItem = _settings.SheetPageLayoutName;
                     return;
                 }

@@ -380,6 +380,9 @@ namespace PhotoUtils
         private static void ParseLayoutsFromXML(XmlDocument xml)
         {
             XmlNode layoutsNode = xml.SelectSingleNode("layouts");
+            // An empty document, left when a layouts file fails to load, adds no layouts.
+            if (layoutsNode == null)
+                return;
             XmlNodeList layoutNodes = layoutsNode.SelectNodes("layout");
             string name = null;
             foreach (XmlNode layoutNode in layoutNodes)

@@ -1,7 +1,10 @@
 using System;
+using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
+using System.Net;
 using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
@@ -175,6 +178,59 @@ namespace PhotoSheet.Tests
             }
 
             Assert.True(File.Exists(Path.Combine(_folder, "PhotoSheet 6x4 (target,target,target,target).jpg")));
+        }
+
+        [Fact]
+        public void ImportFollowsARedirectAndListsTheServedLayouts()
+        {
+            // The first address redirects to a copy of the layouts file the stand-in server ships with.
+            string stubs = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "stubs");
+            string served = Directory.CreateDirectory(Path.Combine(_folder, "served", "moved")).Parent.FullName;
+            File.WriteAllText(Path.Combine(served, "PhotoSheetLayouts.xml"),
+                "<redirect>http://www.solvera.example/moved/PhotoSheetLayouts.xml</redirect>");
+            File.Copy(Path.Combine(stubs, "PhotoSheetLayouts.xml"), Path.Combine(served, "moved", "PhotoSheetLayouts.xml"));
+
+            ProcessStartInfo start = new ProcessStartInfo("python3",
+                string.Format("\"{0}\" 0 \"{1}\"", Path.Combine(stubs, "layouts-server.py"), served));
+            start.UseShellExecute = false;
+            start.RedirectStandardOutput = true;
+            using (Process server = Process.Start(start))
+            using (PhotoSheetGeneratorForm form = new PhotoSheetGeneratorForm())
+            {
+                try
+                {
+                    // What http_proxy does for the program when it is started as the README says.
+                    WebRequest.DefaultWebProxy = new WebProxy(server.StandardOutput.ReadLine());
+                    ComboBox layouts = Find<ComboBox>(form, "comboBoxLayout");
+                    layouts.SelectedItem = "<Import Custom Layouts from Solvera...>";
+
+                    Assert.Contains("6", layouts.Items.Cast<string>());
+                    Assert.Equal("4", layouts.SelectedItem);
+                }
+                finally
+                {
+                    server.Kill();
+                }
+            }
+        }
+
+        [Fact]
+        public void RefreshRereadsTheCustomFileAndKeepsTheRestWhenItIsMalformed()
+        {
+            using (PhotoSheetGeneratorForm form = new PhotoSheetGeneratorForm())
+            {
+                ComboBox layouts = Find<ComboBox>(form, "comboBoxLayout");
+                File.WriteAllText(SheetGenerator.CustomLayoutFileLocation(),
+                    "<layouts><layout name=\"Changed\"><rectangle left=\"0\" top=\"0\" right=\"100\" bottom=\"100\" /></layout></layouts>");
+                layouts.SelectedItem = "<Refresh Layouts>";
+                Assert.Contains("Changed", layouts.Items.Cast<string>());
+
+                File.WriteAllText(SheetGenerator.CustomLayoutFileLocation(), "<layouts><layout");
+                layouts.SelectedItem = "<Refresh Layouts>";
+                Assert.Equal(new[] { "1", "2", "4", "<Import Custom Layouts from Solvera...>", "<Edit Custom Layouts...>", "<Refresh Layouts>" },
+                    layouts.Items.Cast<string>());
+                Assert.Equal("4", layouts.SelectedItem);
+            }
         }
     }
 }
