@@ -10,6 +10,7 @@ namespace COMInterop
     [Flags]
     public enum SLR_FLAGS
     {
+        SLR_NO_UI = 0x0001,
         SLR_UPDATE = 0x0004
     }
 

@@ -293,6 +293,7 @@ namespace PhotoUtils
 
 				//create a gdi+ bitmap that is the scaled size of original file
 				outBitmap = new Bitmap(inBitmap, width, height);
+				inBitmap.Dispose();
 			}
 			catch
 			{
@@ -301,6 +302,7 @@ namespace PhotoUtils
 
 			//save the bitmap
 			SaveJpeg(outBitmap, outputFilename, quality);
+			outBitmap.Dispose();
 		}
 
 		/// <summary>
@@ -320,6 +322,7 @@ namespace PhotoUtils
 
 				//create a gdi+ bitmap that is the scaled size of original file
 				_generatedImage = new Bitmap((Image)inBitmap, width, height);
+				inBitmap.Dispose();
 			}
 			catch
 			{
@@ -334,7 +337,10 @@ namespace PhotoUtils
 			using (Image inImage = Image.FromFile(_inputFilename))
 			{
 				//create a new BitMap the size of the original
-				_generatedImage = new Bitmap(inImage.Width, inImage.Height, Graphics.FromImage(inImage));
+				using (Graphics inGraphics = Graphics.FromImage(inImage))
+				{
+					_generatedImage = new Bitmap(inImage.Width, inImage.Height, inGraphics);
+				}
 				using (Graphics outGraphics = Graphics.FromImage(_generatedImage))
 				{
 					outGraphics.DrawImage(inImage, 0, 0);
@@ -363,13 +369,13 @@ namespace PhotoUtils
 		}
 
 		/// <summary>
-		/// Saves in the bitmap's own format without a quality setting, then copies the source
-		/// file's dates onto the new file.
+		/// Saves as JPEG without a quality setting, then copies the source file's dates onto the
+		/// new file.
 		/// </summary>
 		public void SaveJpeg(string filename)
 		{
 			//save the bitmap
-			_generatedImage.Save(filename);
+			_generatedImage.Save(filename, ImageFormat.Jpeg);
 
 			//copy date from the original file to the new file
 			FileDateTime.CopyDateTime(_inputFilename, filename);
@@ -384,7 +390,7 @@ namespace PhotoUtils
 		public void SaveJpeg() //overwrite original file
 		{
 			//save to a temporary file
-			_generatedImage.Save(_inputFilename + ".temp");
+			_generatedImage.Save(_inputFilename + ".temp", ImageFormat.Jpeg);
 
 			//dispose of the bitmap so the original file can be deleted
 			_generatedImage.Dispose();

@@ -174,7 +174,14 @@ namespace PhotoUtils
 
         private void buttonGenerate_Click(object sender, EventArgs e)
         {
-            _generator.GeneratePhotoSheets(SheetGeneratorMode.Final, _settings);
+            try
+            {
+                _generator.GeneratePhotoSheets(SheetGeneratorMode.Final, _settings);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(this, String.Format("Error: {0}. Sheets from that page on were not written.", ex.Message), "PhotoSheet");
+            }
         }
     }
 }

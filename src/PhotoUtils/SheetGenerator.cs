@@ -8,6 +8,7 @@ using System.Net;
 using System.Net.Cache;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
+using System.Globalization;
 using System.Windows.Forms;
 
 namespace PhotoUtils
@@ -342,8 +343,8 @@ namespace PhotoUtils
                     Stream stream = wc.OpenRead(url);
                     StreamReader sr = new StreamReader(stream);
                     string content = sr.ReadToEnd();
-                    xml.LoadXml(content);
                     stream.Close();
+                    xml.LoadXml(content);
 
                     XmlNodeList redirectList = xml.GetElementsByTagName("redirect");
                     if (redirectList.Count > 0)
@@ -391,8 +392,8 @@ namespace PhotoUtils
                 layouts.Add(name, new LayoutInfo(layoutNode));
                 foreach (XmlNode imageNode in layoutNode.SelectNodes("rectangle"))
                 {
-                    PointF p = new PointF(0.01f * float.Parse(imageNode.Attributes["left"].Value), 0.01f * float.Parse(imageNode.Attributes["top"].Value));
-                    SizeF s = new SizeF(0.01f * float.Parse(imageNode.Attributes["right"].Value) - p.X, 0.01f * float.Parse(imageNode.Attributes["bottom"].Value) - p.Y);
+                    PointF p = new PointF(0.01f * float.Parse(imageNode.Attributes["left"].Value, CultureInfo.InvariantCulture), 0.01f * float.Parse(imageNode.Attributes["top"].Value, CultureInfo.InvariantCulture));
+                    SizeF s = new SizeF(0.01f * float.Parse(imageNode.Attributes["right"].Value, CultureInfo.InvariantCulture) - p.X, 0.01f * float.Parse(imageNode.Attributes["bottom"].Value, CultureInfo.InvariantCulture) - p.Y);
                     layouts[name].LayoutRectangles.Add(new RectangleF(p, s));
                 }
             }
@@ -436,6 +437,7 @@ namespace PhotoUtils
         public static int HitTestLayout(SheetGeneratorSettings settings, Rectangle bounds, Point hitTestPoint)
         {
             Rectangle photoArea = Rectangle.Round(Zoom(settings.PreviewSize, settings.SheetAspectRatio));
+            photoArea.Inflate(-(int)Math.Round(0.05f * photoArea.Width), -(int)Math.Round(0.05f * photoArea.Height));
             Rectangle[] r = SheetImageLayouts(photoArea, settings.SheetPageLayoutName, settings.LayoutOrientation == Orientation.Vertical);
             // Searches from the last slot, so where slots overlap, the one drawn on top wins.
             for (int i = r.Length - 1; i >= 0; i--)
@@ -492,12 +494,13 @@ namespace PhotoUtils
 
         /// <summary>
         /// Preview draws only the page holding the selected file and returns it. Final writes one
-        /// JPEG per page, starting at that page, and returns null. Any exception ends the run
-        /// quietly and also returns null.
+        /// JPEG per page, starting at that page, and returns null. Any exception ends the run; a
+        /// preview then quietly returns null, and a final run passes the exception on.
         /// </summary>
         public Bitmap GeneratePhotoSheets(SheetGeneratorMode mode, SheetGeneratorSettings settings)
         {
             busy = true;
+            Bitmap wheel = null;
             try
             {
                 int AspectX, AspectY;
@@ -530,7 +533,7 @@ namespace PhotoUtils
                 int p = Math.Max(0, settings.SelectedFileIndex) / settings.SheetPageImageCount;
                 Rectangle[] layout = SheetImageLayouts(photoWheelArea, settings.SheetPageLayoutName, settings.LayoutOrientation == Orientation.Vertical);
 
-                Bitmap wheel = new Bitmap(width, height);
+                wheel = new Bitmap(width, height);
 
                 // In preview the loop has no end condition, because it returns after the first
                 // page.
@@ -634,7 +637,13 @@ namespace PhotoUtils
 
                 wheel.Dispose();
             }
-            catch { }
+            catch
+            {
+                if (wheel != null)
+                    wheel.Dispose();
+                if (mode == SheetGeneratorMode.Final)
+                    throw;
+            }
             finally
             {
                 busy = false;
@@ -734,7 +743,7 @@ namespace PhotoUtils
 
                 for (float i = 1.0f; i < width; i++)
                 {
-                    int alpha = (int)((255f / (width / 3)) * ((width - i) / width));
+                    int alpha = (int)((255f / Math.Max(1, width / 3)) * ((width - i) / width));
                     using (Pen p = new Pen(Color.FromArgb(alpha, glow), i))
                     {
                         g.DrawPath(p, gp);

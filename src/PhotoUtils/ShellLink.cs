@@ -25,9 +25,9 @@ namespace PhotoUtils
             {
                 if (!File.Exists(s.Path) && !Directory.Exists(s.Path))
                 {
-                    // Runs the shell resolve only when the stored target is gone. The high word of
-                    // the flags carries 500 as a time-out in milliseconds.
-                    s.ShellLink.Resolve(IntPtr.Zero, SLR_FLAGS.SLR_UPDATE | (SLR_FLAGS)(500 << 16));
+                    // Runs the shell resolve only when the stored target is gone, without any UI. The
+                    // high word of the flags carries 500 as a time-out in milliseconds.
+                    s.ShellLink.Resolve(IntPtr.Zero, SLR_FLAGS.SLR_NO_UI | SLR_FLAGS.SLR_UPDATE | (SLR_FLAGS)(500 << 16));
                 }
                 return s.Path;
             }

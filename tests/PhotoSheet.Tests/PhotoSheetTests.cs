@@ -2,11 +2,13 @@ using System;
 using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Reflection;
 using System.Text;
+using System.Threading;
 using System.Windows.Forms;
 using PhotoUtils;
 using Xunit;
@@ -84,6 +86,28 @@ namespace PhotoSheet.Tests
             Assert.Equal(File.GetLastWriteTime(first), File.GetLastWriteTime(sheet));
             Assert.True(File.Exists(Path.Combine(_folder, "PhotoSheet 6x4 (IMG_0001,IMG_0002) 1.jpg")));
             Assert.True(File.Exists(Path.Combine(output, "PhotoSheet 6x4 (IMG_0001,IMG_0002).jpg")));
+
+            // A picture that can't be read fails the run.
+            SheetGeneratorSettings settings = new SheetGeneratorSettings();
+            settings.Initialize();
+            settings.InitializeFiles(new[] { Path.Combine(_folder, "missing.png"), first });
+            Assert.ThrowsAny<Exception>(() => new SheetGenerator().GeneratePhotoSheets(SheetGeneratorMode.Final, settings));
+        }
+
+        [Fact]
+        public void ImageGeneratorSavesJpegDataForPicturesMadeInMemory()
+        {
+            string copy = Path.Combine(_folder, "copy.jpg");
+            ImageGenerator generator = new ImageGenerator(MakePicture("photo.png", 60, 40));
+            generator.GenerateImage(30);
+            generator.SaveJpeg(copy);
+            Assert.Equal(new byte[] { 0xFF, 0xD8 }, File.ReadAllBytes(copy).Take(2));
+
+            // Overwriting the original.
+            generator = new ImageGenerator(copy);
+            generator.LoadOriginalImage();
+            generator.SaveJpeg();
+            Assert.Equal(new byte[] { 0xFF, 0xD8 }, File.ReadAllBytes(copy).Take(2));
         }
 
         [Fact]
@@ -221,9 +245,20 @@ namespace PhotoSheet.Tests
             {
                 ComboBox layouts = Find<ComboBox>(form, "comboBoxLayout");
                 File.WriteAllText(SheetGenerator.CustomLayoutFileLocation(),
-                    "<layouts><layout name=\"Changed\"><rectangle left=\"0\" top=\"0\" right=\"100\" bottom=\"100\" /></layout></layouts>");
-                layouts.SelectedItem = "<Refresh Layouts>";
+                    "<layouts><layout name=\"Changed\"><rectangle left=\"0\" top=\"0\" right=\"62.5\" bottom=\"100\" /></layout></layouts>");
+                // Percentages read the same where the decimal separator is a comma.
+                CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                try
+                {
+                    layouts.SelectedItem = "<Refresh Layouts>";
+                }
+                finally
+                {
+                    Thread.CurrentThread.CurrentCulture = culture;
+                }
                 Assert.Contains("Changed", layouts.Items.Cast<string>());
+                Assert.Equal(0.625, SheetGenerator.Layouts["Changed"].LayoutRectangles[0].Width, 3);
 
                 File.WriteAllText(SheetGenerator.CustomLayoutFileLocation(), "<layouts><layout");
                 layouts.SelectedItem = "<Refresh Layouts>";
