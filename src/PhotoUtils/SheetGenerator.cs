@@ -42,7 +42,7 @@ namespace PhotoUtils
             _rotatePics = true;
             // The sheet is stored by its display name, for example "4 x 6", which is a key of
             // SheetSizesNames.
-            _sheetSize = SheetGenerator.SheetNamesSizes[new Size(4, 6)]; ;
+            _sheetSize = SheetGenerator.SheetNamesSizes[new Size(4, 6)];
             _sheetOrientation = Orientation.Horizontal;
             _layoutOrientation = Orientation.Horizontal;
             _selectedFileIndex = -1;
@@ -500,17 +500,17 @@ namespace PhotoUtils
         public Bitmap GeneratePhotoSheets(SheetGeneratorMode mode, SheetGeneratorSettings settings)
         {
             busy = true;
-            Bitmap wheel = null;
+            Bitmap sheet = null;
             try
             {
-                int AspectX, AspectY;
-                GetAspectRatio(settings.SheetSize, settings.PhotoSheetOrientation, out AspectX, out AspectY);
+                int aspectX, aspectY;
+                GetAspectRatio(settings.SheetSize, settings.PhotoSheetOrientation, out aspectX, out aspectY);
 
                 // 300 pixels per sheet unit. Example: a horizontal "4 x 6" sheet becomes 1800 x
                 // 1200.
-                int dpmc = 300;
-                int width = AspectX * dpmc;
-                int height = AspectY * dpmc;
+                int pixelsPerUnit = 300;
+                int width = aspectX * pixelsPerUnit;
+                int height = aspectY * pixelsPerUnit;
 
                 Rectangle area;
                 if (mode == SheetGeneratorMode.Preview)
@@ -520,33 +520,33 @@ namespace PhotoUtils
                     height = area.Height;
                 }
 
-                Rectangle photoWheelArea = new Rectangle(0, 0, width, height);
+                Rectangle photoArea = new Rectangle(0, 0, width, height);
 
                 // A 5% margin is kept in preview only, so there is room for the drop shadow. Final
                 // sheets use the full bitmap.
                 int sx = (int)Math.Round(0.05f * width);
                 int sy = (int)Math.Round(0.05f * height);
                 if (mode == SheetGeneratorMode.Preview)
-                    photoWheelArea.Inflate(-sx, -sy);
+                    photoArea.Inflate(-sx, -sy);
 
                 // Page of the selected file. With no selection (-1), page 0.
                 int p = Math.Max(0, settings.SelectedFileIndex) / settings.SheetPageImageCount;
-                Rectangle[] layout = SheetImageLayouts(photoWheelArea, settings.SheetPageLayoutName, settings.LayoutOrientation == Orientation.Vertical);
+                Rectangle[] layout = SheetImageLayouts(photoArea, settings.SheetPageLayoutName, settings.LayoutOrientation == Orientation.Vertical);
 
-                wheel = new Bitmap(width, height);
+                sheet = new Bitmap(width, height);
 
                 // In preview the loop has no end condition, because it returns after the first
                 // page.
                 for (int i = p * settings.SheetPageImageCount; mode == SheetGeneratorMode.Preview || (i < settings.Files.Length); i += settings.SheetPageImageCount)
                 {
-                    using (Graphics gfx = Graphics.FromImage(wheel))
+                    using (Graphics gfx = Graphics.FromImage(sheet))
                     {
                         if (mode == SheetGeneratorMode.Preview)
-                            RenderShadow(gfx, photoWheelArea, Color.Black, Math.Min(sx, sy));
+                            RenderShadow(gfx, photoArea, Color.Black, Math.Min(sx, sy));
 
                         // The same bitmap is reused for every page. This fill clears the previous
                         // page.
-                        gfx.FillRectangle(Brushes.White, photoWheelArea);
+                        gfx.FillRectangle(Brushes.White, photoArea);
 
                         for (int k = 0; k < settings.SheetPageImageCount; k++)
                         {
@@ -595,7 +595,7 @@ namespace PhotoUtils
                         {
                             if (settings.SelectedFileIndex >= 0)
                                 RenderGlowEffect(gfx, layout[settings.SelectedFileIndex % settings.SheetPageImageCount], Color.SkyBlue, 3);
-                            return wheel;
+                            return sheet;
                         }
                     }
 
@@ -612,7 +612,7 @@ namespace PhotoUtils
                         // Example name: "PhotoSheet 6x4 (IMG_0001,IMG_0002).jpg".
                         string fn = Path.Combine(
                             _outputPath.Length > 0 ? _outputPath : Path.GetDirectoryName(settings.Files[i]),
-                            string.Format("PhotoSheet {0}x{1} ({2})", AspectX, AspectY, subtext));
+                            string.Format("PhotoSheet {0}x{1} ({2})", aspectX, aspectY, subtext));
 
                         // Existing files are kept. Later copies get " 1", " 2" and so on.
                         if (File.Exists(fn + ".jpg"))
@@ -628,19 +628,19 @@ namespace PhotoUtils
                             fn += ".jpg";
                         }
 
-                        ImageGenerator.SaveJpeg(wheel, fn, 110);
+                        ImageGenerator.SaveJpeg(sheet, fn, 110);
                         // The sheet takes the timestamps of its first picture, so it sorts by date
                         // alongside the originals.
                         FileDateTime.CopyDateTime(settings.Files[i], fn);
                     }
                 }
 
-                wheel.Dispose();
+                sheet.Dispose();
             }
             catch
             {
-                if (wheel != null)
-                    wheel.Dispose();
+                if (sheet != null)
+                    sheet.Dispose();
                 if (mode == SheetGeneratorMode.Final)
                     throw;
             }
@@ -654,17 +654,17 @@ namespace PhotoUtils
         /// <summary>
         /// Returns whole sheet units, with X as the long side when the sheet is horizontal.
         /// </summary>
-        private static void GetAspectRatio(string sheetSize, Orientation sheetOrientation, out int _aspectx, out int _aspecty)
+        private static void GetAspectRatio(string sheetSize, Orientation sheetOrientation, out int aspectX, out int aspectY)
         {
             Size t = SheetSizesNames[sheetSize];
 
-            _aspectx = t.Width;
-            _aspecty = t.Height;
+            aspectX = t.Width;
+            aspectY = t.Height;
             if (sheetOrientation == Orientation.Horizontal)
             {
-                int tmp = _aspecty;
-                _aspecty = _aspectx;
-                _aspectx = tmp;
+                int tmp = aspectY;
+                aspectY = aspectX;
+                aspectX = tmp;
             }
         }
 
@@ -703,19 +703,19 @@ namespace PhotoUtils
         public static RectangleF Zoom(SizeF sourceSize, SizeF targetSize)
         {
             
-            float Aspect = targetSize.Width / targetSize.Height;
-            float Aspect2 = sourceSize.Width / sourceSize.Height;
+            float targetAspect = targetSize.Width / targetSize.Height;
+            float sourceAspect = sourceSize.Width / sourceSize.Height;
             SizeF size = sourceSize;
             PointF p = new Point(0, 0);
 
-            if (Aspect > Aspect2)          // fit y
+            if (targetAspect > sourceAspect)          // fit y
             {
-                size.Height = size.Width / Aspect;
+                size.Height = size.Width / targetAspect;
                 p.Y = (sourceSize.Height - size.Height) / 2;
             }
             else                           // fit x
             {
-                size.Width = size.Height * Aspect;
+                size.Width = size.Height * targetAspect;
                 p.X = (sourceSize.Width - size.Width) / 2;
             }
 
