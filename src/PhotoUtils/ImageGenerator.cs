@@ -321,7 +321,7 @@ namespace PhotoUtils
 				Scale(ref width, ref height, size);
 
 				//create a gdi+ bitmap that is the scaled size of original file
-				_generatedImage = new Bitmap((Image)inBitmap, width, height);
+				_generatedImage = new Bitmap(inBitmap, width, height);
 				inBitmap.Dispose();
 			}
 			catch

@@ -13,8 +13,7 @@ namespace PhotoUtils
             // resolved. Any other path is returned unchanged.
             if (File.Exists(sourcePath) && (Path.GetExtension(sourcePath).ToLower() == ".lnk"))
             {
-                string s = Path.GetFullPath(sourcePath);
-                sourcePath = GetTargetPath(s);
+                sourcePath = GetTargetPath(Path.GetFullPath(sourcePath));
             }
             return sourcePath;
         }
